@@ -133,9 +133,9 @@ public class Scene
             Console.WriteLine(line);
         }
         BarDataSource data = Chart("canvasBarChart").DataSource;
+        string[] categories = { "Treatment1", "Treatment2", "Treatment3", "Treatment4" };
         foreach (string group in data.Groups)
         {
-            string[] categories = { "Treatment1", "Treatment2", "Treatment3", "Treatment4" };
             Console.WriteLine("chart \"" + group + "\": " + string.Join(", ", categories.Select(c => c + " " + data.GetValue(c, group)).Where(s => !s.EndsWith(" 0"))));
         }
         Console.WriteLine("chart axis MaxValue " + Chart("barAxis").DataSource.MaxValue);
