@@ -11,10 +11,10 @@ public class ButtonManager : MonoBehaviour
 
     public Text Text_PatientID;
     private int iPatientID;
-    private float fVoltage = (float)3.0f;
-    private float fFrequency = (float)130.0f;
-    private float fPulseWidth = (float)100.0f;
-    private float fDuration = (float)40.0f;
+    private float fVoltage = 3.0f;
+    private float fFrequency = 130.0f;
+    private float fPulseWidth = 100.0f;
+    private float fDuration = 40.0f;
     public GameObject GO_PatientID;
     public GameObject GO_Voltage;
     public GameObject GO_Frequency;
