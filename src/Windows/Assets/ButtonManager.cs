@@ -164,8 +164,7 @@ public class ButtonManager : MonoBehaviour
 
     public void OnChanged_PatientID()
     {
-        string sData = null;
-        sData = GO_PatientID.gameObject.GetComponent<InputField>().text;
+        string sData = GO_PatientID.gameObject.GetComponent<InputField>().text;
         if (sData == null || sData == "")
         {
             sData = "0";
@@ -180,12 +179,10 @@ public class ButtonManager : MonoBehaviour
 
     public void Button_Clicked_Up(string item)
     {
-        GameObject go_item = null;
-        go_item = GameObject.Find(item);
+        GameObject go_item = GameObject.Find(item);
         if (go_item != null)
         {
-          InputField InputField_ID = null;
-            InputField_ID = go_item.GetComponent<InputField>();
+          InputField InputField_ID = go_item.GetComponent<InputField>();
             if (InputField_ID != null)
             {
                 float fItemValue = float.Parse(InputField_ID.text);
@@ -197,12 +194,10 @@ public class ButtonManager : MonoBehaviour
 
     public void Button_Clicked_Down(string item)
     {
-        GameObject go_item = null;
-        go_item = GameObject.Find(item);
+        GameObject go_item = GameObject.Find(item);
         if (go_item != null)
         {
-            InputField InputField_ID = null;
-            InputField_ID = go_item.GetComponent<InputField>();
+            InputField InputField_ID = go_item.GetComponent<InputField>();
             if (InputField_ID != null)
             {
                 float fItemValue = float.Parse(InputField_ID.text);
@@ -222,8 +217,7 @@ public class ButtonManager : MonoBehaviour
 
     public void Button_PatientID_Up()
     {
-        string sData = null;
-        sData = GO_PatientID.gameObject.GetComponent<InputField>().text;
+        string sData = GO_PatientID.gameObject.GetComponent<InputField>().text;
         if (sData == null || sData == "")
         {
             sData = "0";
@@ -238,8 +232,7 @@ public class ButtonManager : MonoBehaviour
 
     public void Button_PatientID_Down()
     {
-        string sData = null;
-        sData = GO_PatientID.gameObject.GetComponent<InputField>().text;
+        string sData = GO_PatientID.gameObject.GetComponent<InputField>().text;
         if (sData == null || sData == "")
         {
             sData = "0";
@@ -261,8 +254,7 @@ public class ButtonManager : MonoBehaviour
 
     public void Button_CurrentUp()
     {
-        string sData = null;
-        sData = GO_Voltage.gameObject.GetComponent<InputField>().text;
+        string sData = GO_Voltage.gameObject.GetComponent<InputField>().text;
         if (sData == null || sData == "")
         {
             sData = "3.0";
@@ -276,8 +268,7 @@ public class ButtonManager : MonoBehaviour
 
     public void Button_CurrentDown()
     {
-        string sData = null;
-        sData = GO_Voltage.gameObject.GetComponent<InputField>().text;
+        string sData = GO_Voltage.gameObject.GetComponent<InputField>().text;
         if (sData == null || sData == "")
         {
             sData = "3.0";
@@ -298,8 +289,7 @@ public class ButtonManager : MonoBehaviour
 
     public void Button_FrequencyUp()
     {
-        string sData = null;
-        sData = GO_Frequency.gameObject.GetComponent<InputField>().text;
+        string sData = GO_Frequency.gameObject.GetComponent<InputField>().text;
         if (sData == null || sData == "")
         {
             sData = "130";
@@ -314,8 +304,7 @@ public class ButtonManager : MonoBehaviour
 
     public void Button_FrequencyDown()
     {
-        string sData = null;
-        sData = GO_Frequency.gameObject.GetComponent<InputField>().text;
+        string sData = GO_Frequency.gameObject.GetComponent<InputField>().text;
         if (sData == null || sData == "")
         {
             sData = "130";
@@ -338,8 +327,7 @@ public class ButtonManager : MonoBehaviour
 
     public void Button_PulseWidthUp()
     {
-        string sData = null;
-        sData = GO_PulseWidth.gameObject.GetComponent<InputField>().text;
+        string sData = GO_PulseWidth.gameObject.GetComponent<InputField>().text;
         if (sData == null || sData == "")
         {
             sData = "100";
@@ -354,8 +342,7 @@ public class ButtonManager : MonoBehaviour
 
     public void Button_PulseWidthDown()
     {
-        string sData = null;
-        sData = GO_PulseWidth.gameObject.GetComponent<InputField>().text;
+        string sData = GO_PulseWidth.gameObject.GetComponent<InputField>().text;
         if (sData == null || sData == "")
         {
             sData = "100";
@@ -377,8 +364,7 @@ public class ButtonManager : MonoBehaviour
 
     public void Button_DurationUp()
     {
-        string sData = null;
-        sData = GO_Duration.gameObject.GetComponent<InputField>().text;
+        string sData = GO_Duration.gameObject.GetComponent<InputField>().text;
         if (sData == null || sData == "")
         {
             sData = "20";
@@ -393,8 +379,7 @@ public class ButtonManager : MonoBehaviour
 
     public void Button_DurationDown()
     {
-        string sData = null;
-        sData = GO_Duration.gameObject.GetComponent<InputField>().text;
+        string sData = GO_Duration.gameObject.GetComponent<InputField>().text;
         if (sData == null || sData == "")
         {
             sData = "20";
