@@ -182,12 +182,12 @@ public class ButtonManager : MonoBehaviour
         GameObject go_item = GameObject.Find(item);
         if (go_item != null)
         {
-          InputField InputField_ID = go_item.GetComponent<InputField>();
-            if (InputField_ID != null)
+            InputField InputField_Item = go_item.GetComponent<InputField>();
+            if (InputField_Item != null)
             {
-                float fItemValue = float.Parse(InputField_ID.text);
+                float fItemValue = float.Parse(InputField_Item.text);
                 fItemValue += 0.1f;
-                InputField_ID.text = fItemValue.ToString();
+                InputField_Item.text = fItemValue.ToString();
             }
         }
     }
@@ -197,16 +197,16 @@ public class ButtonManager : MonoBehaviour
         GameObject go_item = GameObject.Find(item);
         if (go_item != null)
         {
-            InputField InputField_ID = go_item.GetComponent<InputField>();
-            if (InputField_ID != null)
+            InputField InputField_Item = go_item.GetComponent<InputField>();
+            if (InputField_Item != null)
             {
-                float fItemValue = float.Parse(InputField_ID.text);
+                float fItemValue = float.Parse(InputField_Item.text);
                 fItemValue -= 0.1f;
                 if (fItemValue < 0.0f)
                 {
                     fItemValue = 0.0f;
                 }
-                InputField_ID.text = fItemValue.ToString();
+                InputField_Item.text = fItemValue.ToString();
             }
         }
     }
