@@ -36,7 +36,7 @@ public class ChartManager : MonoBehaviour
     public void InitChartData()
     {
 
-        int iBars = 0;
+        int iMaxValue = 0;
 
         canvasBarChart.DataSource.ClearCategories();
 
@@ -76,7 +76,7 @@ public class ChartManager : MonoBehaviour
         for (int id = 0; id < TreatmentsManager.instance.NumTreatmentsInHistory; id++)
         {
 
-            double iDummy = 0;
+            double dValue = 0;
 
             string sDate = TreatmentsManager.instance.TreatmentDateList[id];
             string sTime = TreatmentsManager.instance.TreatmentTimeList[id];
@@ -87,30 +87,30 @@ public class ChartManager : MonoBehaviour
 
             if (ButtonDurationOn.gameObject.activeSelf)
             {
-                iDummy = TreatmentsManager.instance.DurationList[id];
-                if (iDummy > iBars)
+                dValue = TreatmentsManager.instance.DurationList[id];
+                if (dValue > iMaxValue)
                 {
-                    iBars = (int)iDummy;
+                    iMaxValue = (int)dValue;
                 }
                 sText = ID.ToString() + ": " + sDate + " " + sTime + ", " + TreatmentsManager.instance.DurationList[id].ToString() + "mins";
-                canvasBarChart.DataSource.SetValue("Treatment1", sText, iDummy);
+                canvasBarChart.DataSource.SetValue("Treatment1", sText, dValue);
             }
 
             if (ButtonCurrentOn.gameObject.activeSelf)
             {
                 sText = ID.ToString() + ": Current = " + TreatmentsManager.instance.CurrentList[id].ToString();
-                iDummy = TreatmentsManager.instance.CurrentList[id];
-                if (iDummy > iBars)
+                dValue = TreatmentsManager.instance.CurrentList[id];
+                if (dValue > iMaxValue)
                 {
-                    iBars = (int)iDummy;
+                    iMaxValue = (int)dValue;
                 }
                 sText = ID.ToString() + ": " + sDate + " " + sTime + ", " + TreatmentsManager.instance.CurrentList[id].ToString() + " ma";
-                canvasBarChart.DataSource.SetValue("Treatment2", sText, iDummy);
+                canvasBarChart.DataSource.SetValue("Treatment2", sText, dValue);
             }
 
         }       // next ID (2023-06-16)
 
-        barAxis.DataSource.MaxValue = iBars;
+        barAxis.DataSource.MaxValue = iMaxValue;
 
         ItemLabels Labels = canvasBarChart.GetComponent<ItemLabels>();
         GroupLabels LabelsGroup = canvasBarChart.GetComponent<GroupLabels>();
