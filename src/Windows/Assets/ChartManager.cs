@@ -66,7 +66,6 @@ public class ChartManager : MonoBehaviour
 
             if (ButtonCurrentOn.gameObject.activeSelf)
             {
-                sText = ID.ToString() + ": Current = " + TreatmentsManager.instance.CurrentList[id].ToString();
                  sText = ID.ToString() + ": " + sDate + " " + sTime + ", " + TreatmentsManager.instance.CurrentList[id].ToString() + " ma";
                 canvasBarChart.DataSource.AddGroup(sText);
             }
@@ -98,7 +97,6 @@ public class ChartManager : MonoBehaviour
 
             if (ButtonCurrentOn.gameObject.activeSelf)
             {
-                sText = ID.ToString() + ": Current = " + TreatmentsManager.instance.CurrentList[id].ToString();
                 dValue = TreatmentsManager.instance.CurrentList[id];
                 if (dValue > iMaxValue)
                 {
